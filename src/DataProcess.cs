@@ -44,8 +44,8 @@ namespace UsbLora
         public volatile ushort TxIndex = 0;
         public RunStatus_S RunStatus = RunStatus_S.S_NULL;
 
-        private const int LORA_TIMEOUT = 300;//数据包超时时间设置
-        private const int LORA_TIMES = 3;//数据包超时次数设置
+        public const int LORA_TIMEOUT = 300;//数据包超时时间设置
+        public const int LORA_TIMES = 3;//数据包超时次数设置
         public int FileTimeOut;//文件传输过程数据包间隔
         public const int FILE_TIMEOUT = 500;//文件传输超时
 
@@ -258,7 +258,7 @@ namespace UsbLora
         {
             int len;
             int offset = n * DAT_LEN;
-            len = Buf[INDEX_SIZE] - 5;
+            len = Buf[INDEX_SIZE] - 4;
             if (len < 0 || offset >= TxPacketBitBuf.Length)
                 return;
             len = Math.Min(len, TxPacketBitBuf.Length - offset);
@@ -645,7 +645,7 @@ namespace UsbLora
                     }
                     else if (str.Contains(OK))
                     {
-                        if (DBS == 4)//son
+                        if (DBS == 4 && RunStatus != RunStatus_S.S_WAIT_RSSI)//son
                         {
                             DBS = 5;
                             return "Led Toggle";
@@ -740,7 +740,7 @@ namespace UsbLora
                             return SaveInfo(Buf);
                             
                         case CMD_MESSAGE:
-                            return Encoding.UTF8.GetString(Buf, INDEX_DAT, Math.Max(0, Buf[INDEX_SIZE] - 5));
+                            return Encoding.UTF8.GetString(Buf, INDEX_DAT, Math.Max(0, Buf[INDEX_SIZE] - 4));
 
                         case CMD_PAIR:
                             if (PairFlag)
