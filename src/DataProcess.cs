@@ -316,6 +316,7 @@ namespace UsbLora
             {
                 TxPacketNum = 1;
                 ClearBufBit(TxPacketBitBuf, 0);
+                RunStatus = RunStatus_S.S_SENDING;
                 ResendParaInit(false);
                 return false;
             }

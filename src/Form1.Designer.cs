@@ -464,7 +464,6 @@ namespace UsbLora
             this.Controls.Add(this.comboBoxPort);
             this.Name = "Form1";
             this.Text = "UsbLora";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownPreamble)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownCodeRate)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownSpreadFactor)).EndInit();

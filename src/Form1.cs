@@ -37,14 +37,8 @@ namespace UsbLora
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, "UsbLora");
+                MessageBox.Show("Cannot open port \"" + comboBoxPort.Text + "\": " + ex.Message, "UsbLora");
             }
-        }
-
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
-        {
-            if (serialPort1.IsOpen)
-                serialPort1.Close();
         }
 
         private void Log(string str)

@@ -199,7 +199,6 @@ def main():
     a, b = Module('A', args.port_a, 'V1.0.A'), Module('B', args.port_b, 'V1.0.B')
     a.peer, b.peer = b, a
     mods = {a.master: a, b.master: b}
-    print('ports: %s %s' % (args.port_a, args.port_b), flush=True)
     while True:
         ready = select.select(list(mods), [], [], 0.01)[0]
         for fd, m in mods.items():

@@ -155,6 +155,8 @@ namespace UsbLora.Tests
 
             Assert.False(b.ResendRequest());
             a.DataDecoding(b.TxBuf[0], b.TxBuf[0][INDEX_SIZE] + 3);
+            Decode(b, "OK\r\n");
+            Assert.False(b.IfNeedSend());
             SendPackets(a, b, -1);
 
             Assert.True(b.ResendRequest());
