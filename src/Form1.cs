@@ -56,6 +56,7 @@ namespace UsbLora
                 serialPort1.Write(Dp.CmdBuf, 0, Dp.CmdLen);
                 Dp.SingleCmdFlag = false;
             }
+            //命令之后紧接着发数据包：升级命令的OK不能把包0记成已发送
             if (Dp.IfNeedSend())
             {
                 byte[] buf = Dp.TxBuf[Dp.TxIndex];
