@@ -229,8 +229,8 @@ namespace UsbLora
             }
             if (!checkBoxAt.Checked)
             {
-                byte[] buf = checkBoxHex.Checked ? Dp.HexBuf : Encoding.UTF8.GetBytes(str);
-                Dp.SendMessage(DataProcess.CMD_MESSAGE + DataProcess.OTA_FLAG, buf, checkBoxHex.Checked ? Dp.HexBufLen : buf.Length);
+                byte[] buf = checkBoxHex.Checked ? Dp.HexBuf.Take(Dp.HexBufLen).ToArray() : Encoding.UTF8.GetBytes(str);
+                Dp.SendMessage(DataProcess.CMD_MESSAGE + DataProcess.OTA_FLAG, buf, buf.Length);
             }
             else if (checkBoxHex.Checked)
             {

@@ -43,6 +43,9 @@ class Module:
     def log(self, text):
         print(self.name + ': ' + text, flush=True)
 
+    def version_text(self):
+        return ('Bootloader ' if self.boot else 'SGW ') + self.version
+
     def answer(self, data):
         os.write(self.master, data if isinstance(data, bytes) else data.encode() + b'\r\n')
 
@@ -112,7 +115,7 @@ class Module:
     def at(self, line):
         rf = self.rf
         if line == 'AT+VERSION=?':
-            self.answer(('Bootloader ' if self.boot else 'SGW ') + self.version)
+            self.answer(self.version_text())
         elif line in ('AT+GPIO=8,2', 'AT+GPIO=16,2'):
             self.log('LED%d toggled' % (1 if line == 'AT+GPIO=8,2' else 2))
             self.answer('OK')
@@ -168,7 +171,7 @@ class Module:
             self.log('LED%d toggled' % data[0])
             self.answer('OK')
         elif cmd == CMD_VER:
-            self.answer(('Bootloader ' if self.boot else 'SGW ') + self.version)
+            self.answer(self.version_text())
         elif cmd == CMD_PAIR and data:
             self.pairing = data[0] != 0
             self.log('pairing ' + ('on' if self.pairing else 'off'))
