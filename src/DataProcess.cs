@@ -37,7 +37,7 @@ namespace UsbLora
         public byte[][] TxBuf = new byte[MAX_PACKET_LEN][];
         byte[][] RxBuf = new byte[MAX_PACKET_LEN][];
 
-        public byte[] CmdBuf = new byte[128];
+        public byte[] CmdBuf = new byte[byte.MaxValue + OUTER_ADD_LEN];//长度字节最大255，加STX、SIZE、ETX
         private byte[] TxPacketBitBuf = new byte[MAX_PACKET_LEN / 8];
         private byte[] RxPacketBitBuf = new byte[MAX_PACKET_LEN / 8];
         public byte[] TmpBuf = new byte[BUF_MAX_LEN];
@@ -356,7 +356,8 @@ namespace UsbLora
         }
         public void SendStr(string str)
         {
-            AtByteSend(Encoding.UTF8.GetBytes(str), (byte)str.Length);
+            byte[] buf = Encoding.UTF8.GetBytes(str);
+            AtByteSend(buf, (byte)buf.Length);
         }
         public void AllReceived()
         {
@@ -419,7 +420,7 @@ namespace UsbLora
                 SendStr(str + TxPass + "\r");
             }
             else
-                SendCmd(CMD_RF_SET, TmpBuf, 7);
+                SendCmd(CMD_RF_SET, TmpBuf, 8);
         }
         private void RfSetLargeData()
         {
@@ -489,7 +490,7 @@ namespace UsbLora
         }
         private void FileInfoCoding(int n, int Len, string Filename)
         {
-            int FilenameLen = Encoding.UTF8.GetBytes(Filename).Length;
+            int FilenameLen = Math.Min(Encoding.UTF8.GetBytes(Filename).Length, BUF_MAX_LEN - INDEX_FILENAME - 2);//过长的文件名截短，包0放得下
             DataIndex = 0;
             TxPacketNum = (ushort)n;
             TxBuf[0][INDEX_DAT] = (byte)((TxPacketNum >> 8) & 0xFF);
@@ -598,7 +599,7 @@ namespace UsbLora
                 TxPow = buf[12];
             else
                 return "Tx pow err";
-            Array.Copy(buf, INDEX_DAT+4, ScrID, 0, ID_LEN);
+            Array.Copy(buf, INDEX_DAT+8, ScrID, 0, ID_LEN);
             GetRfInfoFlag = true;
             return "Preamble:" + Preamble + ",BandWidth:" + BandWidthStr[BandWidth] +
                     ",CodeRate" + CodeRate + ",SF:" + SpreadFactor + ",HopPeriod:" + HopPeriod+ 

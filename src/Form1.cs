@@ -282,6 +282,16 @@ namespace UsbLora
             }
         }
 
+        //文件大于接收端缓冲区时不接受
+        private void openFileDialog1_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (new FileInfo(openFileDialog1.FileName).Length > Dp.BufData.Length)
+            {
+                MessageBox.Show("File too large: more than " + Dp.BufData.Length + " bytes", "UsbLora");
+                e.Cancel = true;
+            }
+        }
+
         //升级本地模块
         private void UpgradeLocal(byte[] data, string name)
         {

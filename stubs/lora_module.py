@@ -163,8 +163,8 @@ class Module:
         elif cmd == CMD_INFO:
             rf = self.rf
             self.answer(make_frame(CMD_INFO, [rf[0] >> 8, rf[0] & 0xFF] + rf[1:6] + [(rf[6] + 4) & 0xFF]))
-        elif cmd == CMD_RF_SET and len(data) == 7:
-            self.rf = [data[0] << 8 | data[1]] + list(data[2:7]) + [self.rf[6]]
+        elif cmd == CMD_RF_SET and len(data) == 8:
+            self.rf = [data[0] << 8 | data[1]] + list(data[2:7]) + [data[7] - 4]
             self.log('RF settings taken: %s' % self.rf)
             self.answer(make_frame(CMD_ACK, []))
         elif cmd == CMD_LED and data:

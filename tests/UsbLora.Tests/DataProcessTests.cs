@@ -94,18 +94,29 @@ namespace UsbLora.Tests
             new byte[] { 1, 2, 2, 1, 12, 0, 20, 9 }.CopyTo(d.TmpBuf, 0);
             d.WriteRf(true);
             Assert.Equal("AT+rf_config=258,2,1,12,0,20,5\r", Sent(d));
+            d.WriteRf(false);
+            Assert.Equal(new byte[] { 1, 2, 2, 1, 12, 0, 20, 9 }, d.CmdBuf.Skip(INDEX_DAT).Take(d.CmdBuf[INDEX_SIZE] - 4));
 
             var module = new DataProcess();
             module.SendMessage(CMD_INFO, new byte[] { 0, 8, 0, 1, 13, 0, 10, 9 }, 8);
             Assert.Equal("SF err", d.DataDecoding(module.CmdBuf, module.CmdLen));
+            byte[] id = { 0x4C, 0x4F, 0x52, 0x41, 0, 0, 0, 0x41 };
+            module.SendMessage(CMD_INFO, new byte[] { 0, 8, 0, 1, 9, 0, 10, 9 }.Concat(id).ToArray(), 16);
+            d.DataDecoding(module.CmdBuf, module.CmdLen);
+            Assert.Equal(id, d.ScrID);
         }
 
         [Fact]
-        public void FramedMessageDecodesWhole()
+        public void MessageSentWhole()
         {
             var a = new DataProcess();
             a.SendMessage(CMD_MESSAGE + OTA_FLAG, Encoding.UTF8.GetBytes("hello"), 5);
             Assert.Equal("hello", new DataProcess().DataDecoding(a.CmdBuf, a.CmdLen));
+            string text = new string('长', 60);
+            a.SendMessage(CMD_MESSAGE + OTA_FLAG, Encoding.UTF8.GetBytes(text), 180);
+            Assert.Equal(text, new DataProcess().DataDecoding(a.CmdBuf, a.CmdLen));
+            a.AtSendMessage(text);
+            Assert.Equal(text, Sent(a));
         }
 
         [Fact]
@@ -133,9 +144,9 @@ namespace UsbLora.Tests
         }
 
         [Theory]
-        [InlineData(150, 2, CMD_FILE + OTA_FLAG)]
-        [InlineData(30000, 475, CMD_OTA_UPGRADE)]
-        public void FileArrivesWithResend(int size, int lost, byte cmd)
+        [InlineData(150, 2, CMD_FILE + OTA_FLAG, "f.bin")]
+        [InlineData(30000, 475, CMD_OTA_UPGRADE, "a_very_long_file_name_for_the_lora_link_test_xxxxxxxxxxxxxxx.txt")]
+        public void FileArrivesWithResend(int size, int lost, byte cmd, string name)
         {
             byte[] data = Enumerable.Range(0, size).Select(i => (byte)(i * 7)).ToArray();
             var a = new DataProcess();
@@ -143,7 +154,7 @@ namespace UsbLora.Tests
             a.InitBuf();
             b.InitBuf();
             a.CmdType = cmd;
-            a.UsbBufTx(data, size, "f.bin");
+            a.UsbBufTx(data, size, name);
             a.ResendParaInit(true);
             a.RunStatus = RunStatus_S.S_OTA;
 
@@ -165,7 +176,7 @@ namespace UsbLora.Tests
             Assert.True(a.AllRecFlag);
             b.GetAllData();
             Assert.Equal(data, b.BufData.Take(b.BufLen).ToArray());
-            Assert.Equal("f.bin", b.ReceiveFileName);
+            Assert.Equal(name.Substring(0, Math.Min(name.Length, 55)), b.ReceiveFileName);
         }
     }
 }
