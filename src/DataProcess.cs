@@ -22,7 +22,7 @@ namespace UsbLora
         public byte[] BufData = new byte[1048576];//有用数据buf
         public byte[] HexBuf = new byte[128];//Hex数据buf
 
-        public byte[] ScrID = new byte[8];
+        public byte[] SrcID = new byte[8];
         public byte[] DestID = new byte[8];
         public byte[][] ListID = new byte[ID_MAX_NUM][];
         public bool AddIdFlag = false;
@@ -375,13 +375,13 @@ namespace UsbLora
         {
             SendStr(AT_VERSION);
         }
-        public void LedTogle(byte cmd, Led_Type led_n,byte ret)
+        public void LedToggle(byte cmd, Led_Type led_n,byte ret)
         {
             TmpBuf[0] = (byte)led_n;
             TmpBuf[1] = ret;
             SendCmd(cmd, TmpBuf, 2);
         }
-        public void AtLedTogle(byte cmd, Led_Type led_n)
+        public void AtLedToggle(byte cmd, Led_Type led_n)
         {
             if((cmd & OTA_FLAG)!=0)
             {
@@ -599,7 +599,7 @@ namespace UsbLora
                 TxPow = buf[12];
             else
                 return "Tx pow err";
-            Array.Copy(buf, INDEX_DAT+8, ScrID, 0, ID_LEN);
+            Array.Copy(buf, INDEX_DAT+8, SrcID, 0, ID_LEN);
             GetRfInfoFlag = true;
             return "Preamble:" + Preamble + ",BandWidth:" + BandWidthStr[BandWidth] +
                     ",CodeRate" + CodeRate + ",SF:" + SpreadFactor + ",HopPeriod:" + HopPeriod+ 
@@ -654,8 +654,8 @@ namespace UsbLora
                         }
                         switch (RunStatus)
                             {
-                                case RunStatus_S.S_WAIT_LED1: LedTogle(CMD_LED + OTA_FLAG, Led_Type.LED1, 0); RunStatus = RunStatus_S.S_EXIT_ENTT; break;
-                                case RunStatus_S.S_WAIT_LED2: LedTogle(CMD_LED + OTA_FLAG, Led_Type.LED2, RssiBackFlag); RunStatus = RunStatus_S.S_EXIT_ENTT; break;
+                                case RunStatus_S.S_WAIT_LED1: LedToggle(CMD_LED + OTA_FLAG, Led_Type.LED1, 0); RunStatus = RunStatus_S.S_EXIT_ENTT; break;
+                                case RunStatus_S.S_WAIT_LED2: LedToggle(CMD_LED + OTA_FLAG, Led_Type.LED2, RssiBackFlag); RunStatus = RunStatus_S.S_EXIT_ENTT; break;
                                 case RunStatus_S.S_WAIT_MESSAGE: SendStr(BufStr); RunStatus = RunStatus_S.S_EXIT_ENTT; break;
                                 case RunStatus_S.S_EXIT_ENTT: AtSendMessage(AT_CMD); RunStatus = RunStatus_S.S_NULL; DBS = 2; break;
                                 case RunStatus_S.S_CHANGE_SLAVE_ENTT: SendMessage(CMD_ENTT + OTA_FLAG, Encoding.UTF8.GetBytes(""), 0); RunStatus = RunStatus_S.S_MASTER_WAIT_ENTT_ACK; break;

@@ -176,9 +176,9 @@ namespace UsbLora
             if (!checkBoxRemote.Checked)
             {
                 if (checkBoxAt.Checked)
-                    Dp.AtLedTogle(DataProcess.CMD_LED, led);
+                    Dp.AtLedToggle(DataProcess.CMD_LED, led);
                 else
-                    Dp.LedTogle(DataProcess.CMD_LED, led, 0);
+                    Dp.LedToggle(DataProcess.CMD_LED, led, 0);
             }
             else if (checkBoxAt.Checked)
             {
@@ -186,7 +186,7 @@ namespace UsbLora
                 Dp.SendStr(DataProcess.AT_ENTM);
             }
             else
-                Dp.LedTogle(DataProcess.CMD_LED + DataProcess.OTA_FLAG, led, Dp.RssiBackFlag);
+                Dp.LedToggle(DataProcess.CMD_LED + DataProcess.OTA_FLAG, led, Dp.RssiBackFlag);
         }
 
         private void buttonLed1_Click(object sender, EventArgs e)

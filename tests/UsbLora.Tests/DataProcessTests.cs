@@ -68,7 +68,7 @@ namespace UsbLora.Tests
         {
             var a = new DataProcess();
             var b = new DataProcess();
-            a.LedTogle(CMD_LED + OTA_FLAG, Led_Type.LED2, 1);
+            a.LedToggle(CMD_LED + OTA_FLAG, Led_Type.LED2, 1);
             b.DataDecoding(a.CmdBuf, a.CmdLen);
             Assert.Equal(AT_LED2_TOGGLE, Sent(b));
             Decode(b, "OK\r\n");
@@ -103,7 +103,7 @@ namespace UsbLora.Tests
             byte[] id = { 0x4C, 0x4F, 0x52, 0x41, 0, 0, 0, 0x41 };
             module.SendMessage(CMD_INFO, new byte[] { 0, 8, 0, 1, 9, 0, 10, 9 }.Concat(id).ToArray(), 16);
             d.DataDecoding(module.CmdBuf, module.CmdLen);
-            Assert.Equal(id, d.ScrID);
+            Assert.Equal(id, d.SrcID);
         }
 
         [Fact]
