@@ -279,20 +279,20 @@ namespace UsbLora
         public bool ResendRequest()
         {
             int n, i, j;
-            int TestNum = 0, TestLen = 0, OtherLen;
-            OtherLen = RxPacketNum / (DAT_LEN * 8) + 1;
+            int ByteNum = 0, BitNum = 0, ChunkNum;
+            ChunkNum = RxPacketNum / (DAT_LEN * 8) + 1;
             DataIndex = 1;
-            for (i = 0; i < OtherLen; i++)
+            for (i = 0; i < ChunkNum; i++)
             {
                 n = i * DAT_LEN;
                 int avail = Math.Min(DAT_LEN, RxPacketBitBuf.Length - n);
-                for (TestNum = 0; TestNum < avail; TestNum++)
+                for (ByteNum = 0; ByteNum < avail; ByteNum++)
                 {
-                    if (RxPacketBitBuf[n + TestNum] != 0xFF)
+                    if (RxPacketBitBuf[n + ByteNum] != 0xFF)
                     {
-                        for (TestLen = 0; TestLen < 8; TestLen++)
+                        for (BitNum = 0; BitNum < 8; BitNum++)
                         {
-                            if ((RxPacketBitBuf[n + TestNum] & (1 << TestLen)) == 0)
+                            if ((RxPacketBitBuf[n + ByteNum] & (1 << BitNum)) == 0)
                             {
                                 break;
                             }
@@ -300,7 +300,7 @@ namespace UsbLora
                         break;
                     }
                 }
-                if (TestNum < avail)
+                if (ByteNum < avail)
                 {
                     Array.Clear(TxBuf[0], INDEX_DAT, DAT_LEN);
                     Array.Copy(RxPacketBitBuf, n, TxBuf[0], INDEX_DAT, avail);
@@ -311,7 +311,7 @@ namespace UsbLora
                     break;
                 }
             }
-            j = i * DAT_LEN * 8 + TestNum * 8 + TestLen;
+            j = i * DAT_LEN * 8 + ByteNum * 8 + BitNum;
             if (j < RxPacketNum)
             {
                 TxPacketNum = 1;
@@ -414,10 +414,9 @@ namespace UsbLora
 
                 ushort preamble = (ushort)((TmpBuf[0] << 8) | TmpBuf[1]);
                 str = AT_RF_CONFIG + preamble + ",";
-                short TxPass = (short)(TmpBuf[7] - 4);
                 for (n = 2; n < 7; n++)
                     str = str + TmpBuf[n] + ",";
-                SendStr(str + TxPass + "\r");
+                SendStr(str + (TmpBuf[7] - 4) + "\r");
             }
             else
                 SendCmd(CMD_RF_SET, TmpBuf, 8);
@@ -534,7 +533,7 @@ namespace UsbLora
             byte i,n;
             byte j = 0;
             int[] TmpWordBuf = new int[7];
-            int TmpTxPass = 1;
+            int TxPowSign = 1;
             for (i = 0; i < Len; i++)
             {
                 if (Buf[i] == 0x3a)
@@ -545,7 +544,7 @@ namespace UsbLora
                     {
                         if (Buf[i] == 0x2d)
                         {
-                            TmpTxPass = -1;
+                            TxPowSign = -1;
                             i++;
                         }
                     }
@@ -566,7 +565,7 @@ namespace UsbLora
             TmpBuf[6] = (byte)(TmpWordBuf[0] % 256);
             for (i = 2; i < 7; i++)
                 TmpBuf[5 + i] = (byte)(TmpWordBuf[i - 1] % 256);
-            TmpBuf[5 + i] = (byte)(TmpWordBuf[i - 1] * TmpTxPass+4);
+            TmpBuf[5 + i] = (byte)(TmpWordBuf[i - 1] * TxPowSign+4);
             return SaveInfo(TmpBuf);
         }
         private string SaveInfo(byte[] buf)
