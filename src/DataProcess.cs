@@ -22,8 +22,8 @@ namespace UsbLora
         public byte[] BufData = new byte[1048576];//有用数据buf
         public byte[] HexBuf = new byte[128];//Hex数据buf
 
-        public byte[] SrcID = new byte[8];
-        public byte[] DestID = new byte[8];
+        public byte[] SrcID = new byte[ID_LEN];
+        public byte[] DestID = new byte[ID_LEN];
         public byte[][] ListID = new byte[ID_MAX_NUM][];
         public bool AddIdFlag = false;
         public bool PairFlag = false;
@@ -226,7 +226,7 @@ namespace UsbLora
             BufLen = 0;
             for (i = 1; i < RxPacketNum; i++)
             {
-                Len = RxBuf[i][INDEX_SIZE] - 4;
+                Len = RxBuf[i][INDEX_SIZE] - INNER_ADD_LEN;
                 if (Len <= 0)
                     continue;
                 if (Len > BufData.Length - BufLen)
@@ -258,7 +258,7 @@ namespace UsbLora
         {
             int len;
             int offset = n * DAT_LEN;
-            len = Buf[INDEX_SIZE] - 4;
+            len = Buf[INDEX_SIZE] - INNER_ADD_LEN;
             if (len < 0 || offset >= TxPacketBitBuf.Length)
                 return;
             len = Math.Min(len, TxPacketBitBuf.Length - offset);
@@ -336,12 +336,12 @@ namespace UsbLora
             {
                 Array.Copy(Buf, 0, CmdBuf, INDEX_DAT, Len);
             }
-            if ((cmd & 0x80) != 0)
+            if ((cmd & OTA_FLAG) != 0)
                 AddIdFlag = true;
             else
                 AddIdFlag = false;
             DataAddHeader(CmdBuf, Len);
-            CmdLen = (byte)(CmdBuf[INDEX_SIZE] + 3);
+            CmdLen = (byte)(CmdBuf[INDEX_SIZE] + OUTER_ADD_LEN);
             USB2LoraReady = true;
             Usb2LoraEn = true;
             SingleCmdFlag = true;
@@ -463,11 +463,11 @@ namespace UsbLora
         private BufStaType CheckBuf(byte[] Buf, int Size)
         {
             int len = Buf[INDEX_SIZE];
-            if (len + 3 == Size)
+            if (len + OUTER_ADD_LEN == Size)
             {
                 if (Buf[Size - 1] == COMM_ETX)
                 {
-                    if (GetCheckNum(Buf, 2, len) == 0)
+                    if (GetCheckNum(Buf, INDEX_CMD, len) == 0)
                     {
                         return BufStaType.DATA_OK;
                     }
@@ -477,14 +477,14 @@ namespace UsbLora
         }
         private void DataAddHeader(byte[] buf, int len)
         {
-            buf[0] = COMM_STX;
-            buf[INDEX_SIZE] = (byte)(len + 4);
+            buf[INDEX_STX] = COMM_STX;
+            buf[INDEX_SIZE] = (byte)(len + INNER_ADD_LEN);
             buf[INDEX_CMD] = CmdType;
 
             buf[INDEX_FRAMECOUNT_H] = (byte)((DataIndex >> 8) & 0xFF);
             buf[INDEX_FRAMECOUNT_L] = (byte)(DataIndex & 0xFF);
-            buf[buf[INDEX_SIZE] + 3 - 2] = GetCheckNum(buf, 2, buf[INDEX_SIZE] - 1);
-            buf[buf[INDEX_SIZE] + 3 - 1] = COMM_ETX;
+            buf[buf[INDEX_SIZE] + OUTER_ADD_LEN - 2] = GetCheckNum(buf, INDEX_CMD, buf[INDEX_SIZE] - 1);
+            buf[buf[INDEX_SIZE] + OUTER_ADD_LEN - 1] = COMM_ETX;
             DataIndex++;
         }
         private void FileInfoCoding(int n, int Len, string Filename)
@@ -497,8 +497,8 @@ namespace UsbLora
             TxBuf[0][INDEX_DAT + 2] = (byte)((Len >> 16) & 0xFF);
             TxBuf[0][INDEX_DAT + 3] = (byte)((Len >> 8) & 0xFF);
             TxBuf[0][INDEX_DAT + 4] = (byte)((Len & 0xFF));
-            Array.Copy(Encoding.UTF8.GetBytes(Filename), 0, TxBuf[0], INDEX_DAT + 5, FilenameLen);
-            DataAddHeader(TxBuf[0], INDEX_DAT - INDEX_STX + FilenameLen);
+            Array.Copy(Encoding.UTF8.GetBytes(Filename), 0, TxBuf[0], INDEX_FILENAME, FilenameLen);
+            DataAddHeader(TxBuf[0], INDEX_FILENAME - INDEX_DAT + FilenameLen);
             AddIdFlag = false;
         }
         public void UsbBufTx(byte[] Buf, int Len, string Filename)
@@ -561,44 +561,44 @@ namespace UsbLora
                     j++;
                 }
             }
-            TmpBuf[5] = (byte)(((TmpWordBuf[0] >> 8) % 256));
-            TmpBuf[6] = (byte)(TmpWordBuf[0] % 256);
+            TmpBuf[INDEX_DAT] = (byte)(((TmpWordBuf[0] >> 8) % 256));
+            TmpBuf[INDEX_DAT + 1] = (byte)(TmpWordBuf[0] % 256);
             for (i = 2; i < 7; i++)
-                TmpBuf[5 + i] = (byte)(TmpWordBuf[i - 1] % 256);
-            TmpBuf[5 + i] = (byte)(TmpWordBuf[i - 1] * TxPowSign+4);
+                TmpBuf[INDEX_DAT + i] = (byte)(TmpWordBuf[i - 1] % 256);
+            TmpBuf[INDEX_DAT + i] = (byte)(TmpWordBuf[i - 1] * TxPowSign+4);
             return SaveInfo(TmpBuf);
         }
         private string SaveInfo(byte[] buf)
         {
             ushort band = 0;
-            Preamble = (ushort)((buf[5] << 8) | buf[6]);
-            if (buf[7] < 3)
-                BandWidth = buf[7];
+            Preamble = (ushort)((buf[INDEX_DAT] << 8) | buf[INDEX_DAT + 1]);
+            if (buf[INDEX_DAT + 2] < 3)
+                BandWidth = buf[INDEX_DAT + 2];
             else
                 return "BandWidth err";
-            if (buf[8] > 0 && buf[8] < 5)
-                CodeRate = buf[8];
-            if (buf[9] >= 7 && buf[9] <= 12)
-                SpreadFactor = buf[9];
+            if (buf[INDEX_DAT + 3] > 0 && buf[INDEX_DAT + 3] < 5)
+                CodeRate = buf[INDEX_DAT + 3];
+            if (buf[INDEX_DAT + 4] >= 7 && buf[INDEX_DAT + 4] <= 12)
+                SpreadFactor = buf[INDEX_DAT + 4];
             else
                 return "SF err";
-            HopPeriod = buf[10];
+            HopPeriod = buf[INDEX_DAT + 5];
             switch (BandWidth)
             {
                 case 0: band = 128; break;
                 case 1: band = 77; break;
                 case 2: band = 33; break;
             }
-            Channel = buf[11];
+            Channel = buf[INDEX_DAT + 6];
             if (Channel >= band)
             {
                 return "channel out of range";
             }
-            if (buf[12] < 10)
-                TxPow = buf[12];
+            if (buf[INDEX_DAT + 7] < 10)
+                TxPow = buf[INDEX_DAT + 7];
             else
                 return "Tx pow err";
-            Array.Copy(buf, INDEX_DAT+8, SrcID, 0, ID_LEN);
+            Array.Copy(buf, INDEX_DAT + 8, SrcID, 0, ID_LEN);
             GetRfInfoFlag = true;
             return "Preamble:" + Preamble + ",BandWidth:" + BandWidthStr[BandWidth] +
                     ",CodeRate" + CodeRate + ",SF:" + SpreadFactor + ",HopPeriod:" + HopPeriod+ 
@@ -678,7 +678,7 @@ namespace UsbLora
             switch (CheckBuf(Buf, Len))
             {
                 case BufStaType.DATA_OK:
-                    switch (Buf[INDEX_CMD] & 0x7f)
+                    switch (Buf[INDEX_CMD] & OTA_MASK)
                     {
                         case CMD_UPGRADE:  //特殊命令，基站收到时需先传给MCU
                         case CMD_FILE:
@@ -687,14 +687,14 @@ namespace UsbLora
                             if (RxIndex == 0)
                             {
                                 ushort packetNum = (ushort)((Buf[INDEX_DAT + 0] << 8) | Buf[INDEX_DAT + 1]);
-                                if (packetNum > MAX_PACKET_LEN || (Buf[INDEX_SIZE] - 4) - 5 < 0)
+                                if (packetNum > MAX_PACKET_LEN || (Buf[INDEX_SIZE] - INNER_ADD_LEN) - 5 < 0)
                                     return "DATA ERROR";
                                 DBS = 1;
-                                if ((Buf[INDEX_CMD] & 0x7f) == CMD_UPGRADE)
+                                if ((Buf[INDEX_CMD] & OTA_MASK) == CMD_UPGRADE)
                                     NeedUpdateFlag = true;
                                 LoraRecStatus = Buf[INDEX_CMD];
                                 RxPacketNum = packetNum;
-                                ReceiveFileName = Encoding.UTF8.GetString(Buf, INDEX_DAT + 5, (Buf[INDEX_SIZE] - 4) - 5);
+                                ReceiveFileName = Encoding.UTF8.GetString(Buf, INDEX_FILENAME, (Buf[INDEX_SIZE] - INNER_ADD_LEN) - 5);
                                 ReceiveLenFlag = true;
                                 ClearAllBuf(RxPacketBitBuf, RxPacketBitBuf.Length);
                                 SetBufBit(RxPacketBitBuf, RxIndex);
@@ -741,7 +741,7 @@ namespace UsbLora
                             return SaveInfo(Buf);
                             
                         case CMD_MESSAGE:
-                            return Encoding.UTF8.GetString(Buf, INDEX_DAT, Math.Max(0, Buf[INDEX_SIZE] - 4));
+                            return Encoding.UTF8.GetString(Buf, INDEX_DAT, Math.Max(0, Buf[INDEX_SIZE] - INNER_ADD_LEN));
 
                         case CMD_PAIR:
                             if (PairFlag)

@@ -60,7 +60,7 @@ namespace UsbLora
             if (Dp.IfNeedSend())
             {
                 byte[] buf = Dp.TxBuf[Dp.TxIndex];
-                serialPort1.Write(buf, 0, buf[DataProcess.INDEX_SIZE] + 3);
+                serialPort1.Write(buf, 0, buf[DataProcess.INDEX_SIZE] + DataProcess.OUTER_ADD_LEN);
                 Dp.USB2LoraReady = false;
             }
             else
