@@ -609,8 +609,7 @@ namespace UsbLora
            
             if (Buf[0] != COMM_STX)
             {
-                String str;
-                    str = System.Text.Encoding.UTF8.GetString(Buf, 0, Len);
+                string str = Encoding.UTF8.GetString(Buf, 0, Len);
                 if (Len < 5 && str.Contains(AT_INPUT_DAT))
                 {
                     switch (RunStatus)
@@ -657,7 +656,7 @@ namespace UsbLora
                                 case RunStatus_S.S_WAIT_LED2: LedToggle(CMD_LED + OTA_FLAG, Led_Type.LED2, RssiBackFlag); RunStatus = RunStatus_S.S_EXIT_ENTT; break;
                                 case RunStatus_S.S_WAIT_MESSAGE: SendStr(BufStr); RunStatus = RunStatus_S.S_EXIT_ENTT; break;
                                 case RunStatus_S.S_EXIT_ENTT: AtSendMessage(AT_CMD); RunStatus = RunStatus_S.S_NULL; DBS = 2; break;
-                                case RunStatus_S.S_CHANGE_SLAVE_ENTT: SendMessage(CMD_ENTT + OTA_FLAG, Encoding.UTF8.GetBytes(""), 0); RunStatus = RunStatus_S.S_MASTER_WAIT_ENTT_ACK; break;
+                                case RunStatus_S.S_CHANGE_SLAVE_ENTT: SendMessage(CMD_ENTT + OTA_FLAG, TmpBuf, 0); RunStatus = RunStatus_S.S_MASTER_WAIT_ENTT_ACK; break;
                                 case RunStatus_S.S_SLAVE_WAIT_OK: 
                                     RunStatus = RunStatus_S.S_SLAVE_GET_OK; 
                                     SendAck(); 
